@@ -83,7 +83,7 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
 
         if (track >= 10 && _lastCrumbles < 10)
         {
-            Social.ReportProgress("CgkIiYf6tecdEAIQDQ", 100.0f, b => Debug.Log(GetResult(b)));
+            Social.ReportProgress("CgkIiYf6tecdEAIQDA", 100.0f, b => Debug.Log(GetResult(b)));
         }
 
         _lastCrumbles = track;

@@ -162,14 +162,14 @@ public class SoundManager : Singleton<SoundManager>
         backingSource.clip = clip;
         backingSource.Play();
 
-        // The fade-in ends on the last lerp step, so the final volume can sit just below the
-        // starting volume.
         while (timer <= fadeTime)
         {
             backingSource.volume = Mathf.Lerp(0, v, timer / fadeTime);
             timer += Time.deltaTime;
             yield return null;
         }
+        // Ends on the starting volume, because the last loop step can stop short of it.
+        backingSource.volume = v;
         backingTransition = false;
     }
 

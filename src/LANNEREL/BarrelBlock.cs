@@ -75,6 +75,7 @@ namespace LANNEREL
             // Wraps to the first instruction after the last. An empty array would give a modulo by
             // zero here.
             currentInstruction = (currentInstruction + 1) % moveInstructions.Length;
+            rotatingBlock = GetComponent<RotatingBlock>();
           yield return StartCoroutine(rotatingBlock.RotateTo(moveInstructions[currentInstruction]));
 
 

@@ -97,8 +97,7 @@ namespace LANNEREL
 
 
 
-            // The offset is added here and again inside the loop. The distance check uses the
-            // target with one offset and stops within 0.01 units.
+            // The distance check uses the target with the offset and stops within 0.01 units.
             target += offset;
 
             float limitSquared = 1 * 1 / 10000f;
@@ -108,7 +107,7 @@ namespace LANNEREL
             {
                 if (currentZone == null)
                 {
-                    transform.position = Vector3.Lerp(transform.position, target + offset + effectForce, speed * Time.deltaTime);
+                    transform.position = Vector3.Lerp(transform.position, target + effectForce, speed * Time.deltaTime);
                 }
                 else
                 {
@@ -266,7 +265,7 @@ namespace LANNEREL
                 effectForce = Vector2.Lerp(effectForce, Vector2.zero, Time.deltaTime * rumbleSpeed);
                 yield return null;
             }
-            // effectForce is not set to zero here, so up to 0.05 units of offset can remain.
+            effectForce = Vector2.zero;
             effect = null;
         }
     }

@@ -135,6 +135,7 @@ namespace LANNEREL
                 {
                     Debug.LogWarning("Failed to load save file: " + e);
                     saveFile = new SaveFile();
+                    selectedWorld = WorldDefinition.GetAllDefinitions()[0];
                 }
             }
 

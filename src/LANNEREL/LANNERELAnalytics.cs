@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Analytics;
 
@@ -13,6 +14,7 @@ namespace LANNEREL
         {
             FlurryAndroid.SetLogEnabled(true);
             Flurry.Instance.StartSession(string.Empty, "FLURRY_API_KEY");
+            GameData.e_collectedAll += delegate (string id) { AllCoinsCollected(); };
         }
 
         public void CompleteCurrentLevel(string id)
@@ -31,6 +33,7 @@ namespace LANNEREL
             dictionary.Add("levelName", Singleton<LevelLoader>.instance.currentLevel.name);
             dictionary.Add("latestLevel", Singleton<GameData>.instance.IsCurrentLevelLatest());
             dictionary.Add("buildType", buildType);
+            Debug.Log("Logged flurry event allCoinsCollected: " + Flurry.Instance.LogEvent("allCoinsCollected", dictionary.ToDictionary(p => p.Key, p => p.Value.ToString())));
         }
 
         public enum CheckpointInteraction
@@ -46,6 +49,7 @@ namespace LANNEREL
             dictionary.Add("levelName", Singleton<LevelLoader>.instance.currentLevel.name);
             dictionary.Add("interactionType", i.ToString());
             dictionary.Add("enoughCoins", enoughCoins);
+            Debug.Log("Logged flurry event checkpointInteraction: " + Flurry.Instance.LogEvent("checkpointInteraction", dictionary.ToDictionary(p => p.Key, p => p.Value.ToString())));
         }
     }
 }

@@ -595,8 +595,8 @@ namespace LANNEREL
             Application.targetFrameRate = 30;
 
             SPEED_NORMAL = 1.5f;
-            // These overwrite the inspector values. SPEED_MAX is forced to the normal speed.
-            SPEED_MAX = 1.5f;
+            // These overwrite the inspector values.
+            SPEED_MAX = 1.8f;
 
             SPEED_MIN = 0.2f;
 
@@ -632,6 +632,11 @@ namespace LANNEREL
 
             nextState = State.Freeze;
             animator.SetTrigger(deathHash);
+
+            if (deathExplosion)
+            {
+                Instantiate(deathExplosion).Init(this);
+            }
 
             GameData.instance.deaths++;
         }

@@ -1,0 +1,7 @@
+/// <summary>
+/// A switch that an Activator watches.
+/// </summary>
+public interface IActivator
+{
+    bool IsActive();
+}

@@ -1,0 +1,7 @@
+namespace LANNEREL
+{
+    public interface Pausible
+    {
+        void Pause(bool pause);
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using UnityEngine;
+
+namespace LANNEREL
+{
+    /// <summary>
+    /// The game screen: signs in and loads the saved place at the start, answers a locked
+    /// checkpoint through its panel, saves on each unlock and restarts after a death.
+    /// </summary>
+    public class UI : Singleton<UI>
+    {
+        public enum BaseState
+        {
+            game,
+            ending
+        }
+
+        public GameObject gameScreen;
+        public GameObject endingScreen;
+        public GameObject transitionScreen;
+        public GameObject checkpointPanel;
+
+        CheckPoint checkPoint;
+        float lastInterstitialTime;
+
+        void Start()
+        {
+            Singleton<GooglePlayManager>.instance.Authenticate();
+            Singleton<LevelLoader>.instance.LoadFromGameData();
+
+            // After the level loader's own handler, so the chain has moved on before an answer
+            // unlocks the checkpoint's level.
+            CheckPoint.e_playerEntered += HandleCheckpointEnter;
+            GameData.e_levelUnlocked += HandleLevelUnlocked;
+        }
+
+        void OnDestroy()
+        {
+            CheckPoint.e_playerEntered -= HandleCheckpointEnter;
+            GameData.e_levelUnlocked -= HandleLevelUnlocked;
+        }
+
+        public void SetTransition(bool show, Action done = null)
+        {
+            transitionScreen.SetActive(show);
+
+            if (done != null)
+            {
+                done();
+            }
+        }
+
+        public void SetBaseState(BaseState state)
+        {
+            gameScreen.SetActive(state == BaseState.game);
+            endingScreen.SetActive(state == BaseState.ending);
+            transitionScreen.SetActive(false);
+            checkpointPanel.SetActive(false);
+        }
+
+        public void DeathReset()
+        {
+            Singleton<LevelLoader>.instance.RestartLevel();
+
+            if (!Singleton<GameData>.instance.premium && YumiManager.InterstitialReady &&
+                Time.time - lastInterstitialTime >= Singleton<RemoteConfig>.instance.GetInterstitialTimer())
+            {
+                lastInterstitialTime = Time.time;
+                YumiManager.ShowInterstitial();
+            }
+        }
+
+        void HandleLevelUnlocked(string id)
+        {
+            Singleton<GameData>.instance.Save();
+        }
+
+        void HandleCheckpointEnter(CheckPoint c, bool unlocked)
+        {
+            if (unlocked)
+            {
+                return;
+            }
+
+            checkPoint = c;
+
+            // Premium unlocks checkpoints as they are reached, before the checkpoint would wait.
+            if (Singleton<GameData>.instance.premium)
+            {
+                Unlock();
+                return;
+            }
+
+            YumiManager.UpdateVideoStatus();
+            checkpointPanel.SetActive(true);
+        }
+
+        bool EnoughCoins()
+        {
+            return Singleton<GameData>.instance.GetCollectableCount() >= checkPoint.GetValue();
+        }
+
+        /// <summary>
+        /// The checkpoint panel's coins button.
+        /// </summary>
+        public void PayCoins()
+        {
+            bool enough = EnoughCoins();
+            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.coins, enough);
+
+            if (enough)
+            {
+                Singleton<GameData>.instance.UpdateCollectableCount(-checkPoint.GetValue());
+                Unlock();
+            }
+
+            CloseCheckpoint();
+        }
+
+        /// <summary>
+        /// The checkpoint panel's free video button.
+        /// </summary>
+        public void WatchVideo()
+        {
+            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.advert, EnoughCoins());
+
+            YumiManager.ShowVideo().ThenDo(delegate ()
+            {
+                if (YumiManager.LastVideoSuccess)
+                {
+                    Unlock();
+                }
+
+                CloseCheckpoint();
+            });
+        }
+
+        /// <summary>
+        /// The checkpoint panel's close button.
+        /// </summary>
+        public void Dismiss()
+        {
+            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.dismiss, EnoughCoins());
+            CloseCheckpoint();
+        }
+
+        void Unlock()
+        {
+            checkPoint.SetUnlocked(true);
+            Singleton<LevelLoader>.instance.SetCurrentLevel();
+        }
+
+        void CloseCheckpoint()
+        {
+            checkpointPanel.SetActive(false);
+            checkPoint.waitingForPlayer = false;
+        }
+    }
+}
