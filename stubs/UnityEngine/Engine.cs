@@ -336,8 +336,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Copies the fields the engine serialises (public or [SerializeField]); references into
-        /// the copied tree point at the copies, and arrays and lists are copied.
+        /// Copies the serialised fields; references into the copied tree point at the copies, and
+        /// arrays and lists are copied.
         /// </summary>
         static void CopyFields(Object source, Object copy, Dictionary<Object, Object> map)
         {
@@ -345,13 +345,24 @@ namespace UnityEngine
             {
                 ((Behaviour)copy).enabled = ((Behaviour)source).enabled;
             }
-            for (Type t = source.GetType(); t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            foreach (FieldInfo f in SerializedFields(source.GetType()))
+            {
+                f.SetValue(copy, Remap(f.GetValue(source), map));
+            }
+        }
+
+        /// <summary>
+        /// The fields the engine serialises: public or [SerializeField].
+        /// </summary>
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
-                        f.SetValue(copy, Remap(f.GetValue(source), map));
+                        yield return f;
                     }
                 }
             }

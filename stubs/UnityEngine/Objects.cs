@@ -91,6 +91,14 @@ namespace UnityEngine
                 return transform.ReplaceWith((Transform)Activator.CreateInstance(type, true));
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            // As the engine's serialiser does, an array or list field starts empty, not null.
+            foreach (FieldInfo f in Engine.SerializedFields(type))
+            {
+                if (f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+                }
+            }
             c.gameObject = this;
             components.Add(c);
             Engine.Awaken(c);

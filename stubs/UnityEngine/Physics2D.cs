@@ -119,21 +119,23 @@ namespace UnityEngine
                 }
             }
 
-            foreach (var pair in contacts.ToArray())
+            foreach (var pair in contacts)
             {
-                bool trigger;
-                if (!touching.TryGetValue(pair.Key, out trigger) || trigger != pair.Value)
+                if (!touching.ContainsKey(pair.Key))
                 {
                     Notify(pair.Key, pair.Value, "Exit");
                 }
             }
+            // A contact whose collider turns solid or back into a trigger goes on as the same one.
             foreach (var pair in touching)
             {
-                bool trigger;
-                bool had = contacts.TryGetValue(pair.Key, out trigger) && trigger == pair.Value;
-                if (!had || !pair.Value)
+                if (!contacts.ContainsKey(pair.Key))
                 {
-                    Notify(pair.Key, pair.Value, had ? "Stay" : "Enter");
+                    Notify(pair.Key, pair.Value, "Enter");
+                }
+                else if (!pair.Value)
+                {
+                    Notify(pair.Key, false, "Stay");
                 }
             }
             contacts.Clear();
