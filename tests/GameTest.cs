@@ -107,3 +107,27 @@ public abstract class GameTest
         return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
     }
 }
+
+/// <summary>
+/// Counts the interstitials the ad service shows, through the callback it sends.
+/// </summary>
+public class AdSpy : MonoBehaviour
+{
+    public int shown;
+
+    void onInterstitialExposure(string data) { shown++; }
+}
+
+/// <summary>
+/// Positions within a distance of each other.
+/// </summary>
+public class Near : System.Collections.Generic.IEqualityComparer<Vector3>
+{
+    readonly float tolerance;
+
+    public Near(float tolerance) { this.tolerance = tolerance; }
+
+    public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) <= tolerance; }
+
+    public int GetHashCode(Vector3 v) { return 0; }
+}

@@ -10,13 +10,6 @@ using Xunit;
 /// </summary>
 public class LevelTests : GameTest
 {
-    class AdSpy : MonoBehaviour
-    {
-        public int shown;
-
-        void onInterstitialExposure(string data) { shown++; }
-    }
-
     /// <summary>
     /// Walks the player into the checkpoint of the level above the first.
     /// </summary>
