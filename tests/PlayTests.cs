@@ -284,7 +284,7 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void WinParticles()
+    public void ParticlesAndWinTrigger()
     {
         StartGame();
         GameObject trigger = Thing("Win", 22.5f, 0.5f);

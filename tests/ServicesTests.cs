@@ -267,11 +267,24 @@ public class ServicesTests : GameTest
         GameObject chaser = Thing("Chaser", 1, 0);
         chaser.tag = "Player";
         chaser.AddComponent<CircleCollider2D>().radius = 0.2f;
-        Step(20);
+        var body = creature.GetComponent<Rigidbody2D>();
+        float fastest = 0;
+        for (int i = 0; i < 20; i++)
+        {
+            Step();
+            fastest = Mathf.Max(fastest, body.velocity.magnitude);
+        }
         Assert.True(creature.transform.position.x < -0.5f);
+        Assert.True(fastest > 2);
+
+        // Seeking again once it has gone: never faster than the seek speed.
         chaser.transform.position = new Vector3(50, 0);
-        Step(60);
-        Assert.True(creature.transform.position.magnitude < 0.4f);
+        Step(2);
+        for (int i = 0; i < 60; i++)
+        {
+            Step();
+            Assert.True(body.velocity.magnitude <= 1.001f);
+        }
     }
 
     [Fact]

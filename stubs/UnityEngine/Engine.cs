@@ -105,7 +105,6 @@ namespace UnityEngine
             foreach (var load in SceneManager.loads.Where(l => l.allowSceneActivation).ToArray())
             {
                 SceneManager.loads.Remove(load);
-                load.isDone = true;
                 foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray())
                 {
                     Destroy(go, true);

@@ -37,9 +37,8 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float gravityScale = 1;
-        public float mass = 1;
 
-        public void AddForce(Vector2 force) { velocity += force * (Time.deltaTime / mass); }
+        public void AddForce(Vector2 force) { velocity += force * Time.deltaTime; }
     }
 
     public struct ContactPoint2D
