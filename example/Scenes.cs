@@ -127,7 +127,7 @@ public static class Scenes
         Collider(coin, true, Vector2.one * 0.6f);
         coin.AddComponent<Collectable>().collectionSFX = "Coin";
 
-        GameObject pole = Part(root, "Pole", 1.5f, 8.5f);
+        GameObject pole = Part(root, "Pole", 1, 9);
         pole.tag = "POLE";
         pole.layer = 7;
         var poleCollider = pole.AddComponent<CircleCollider2D>();

@@ -1,6 +1,7 @@
 // Stand-in for the Yumi ads SDK (an ad service): a request prepares an ad; showing a prepared one
-// exposes and closes it, and a video also grants its reward. Every answer goes, as the SDK's
-// does, to a callback method of the GameObject named at init.
+// exposes it, and it is closed on the next frame, a video granting its reward as it closes. Every
+// answer goes, as the SDK's does, to a callback method of the GameObject named at init.
+using System.Collections;
 using UnityEngine;
 
 namespace Assets.YumiUnityAdUtils
@@ -55,7 +56,7 @@ namespace Assets.YumiUnityAdUtils
             {
                 interstitialPrepared = false;
                 Answer(interstitialListener, "onInterstitialExposure", "2");
-                Answer(interstitialListener, "onInterstitialClosed", "");
+                Close(interstitialListener, "onInterstitialClosed");
             }
         }
 
@@ -71,9 +72,27 @@ namespace Assets.YumiUnityAdUtils
             {
                 mediaPrepared = false;
                 Answer(mediaListener, "onMediaExposure", "");
-                Answer(mediaListener, "onMediaIncentived", "true");
-                Answer(mediaListener, "onMediaClosed", "");
+                Close(mediaListener, "onMediaIncentived", "onMediaClosed");
             }
+        }
+
+        class AdScreen : MonoBehaviour
+        {
+            public IEnumerator Closing(string gameObjectName, string[] methods)
+            {
+                yield return null;
+                foreach (string method in methods)
+                {
+                    Answer(gameObjectName, method, method == "onMediaIncentived" ? "true" : "");
+                }
+                Destroy(gameObject);
+            }
+        }
+
+        static void Close(string gameObjectName, params string[] methods)
+        {
+            var screen = new GameObject("Ad").AddComponent<AdScreen>();
+            screen.StartCoroutine(screen.Closing(gameObjectName, methods));
         }
 
         static void Answer(string gameObjectName, string method, string data)

@@ -41,6 +41,7 @@ public class LevelTests : GameTest
         Assert.Equal("Jungle3", loader.nextLevel.name);
         Assert.Equal(new Vector3(0, 28), loader.nextLevel.transform.position);
         Assert.Equal("Jungle1", loader.lastCheckpoint.name);
+        UI.instance.Dismiss();
 
         Level third = loader.nextLevel;
         loader.RestartLevel();
@@ -54,6 +55,11 @@ public class LevelTests : GameTest
         Step();
         Assert.True(loader.TutorialLoaded);
         Assert.Null(GameObject.Find("Jungle1"));
+
+        // The tutorial's checkpoint opens free: no panel, no wait.
+        Step(20);
+        Assert.False(loader.currentLevel.checkPoint.waitingForPlayer);
+        Assert.False(UI.instance.checkpointPanel.activeSelf);
     }
 
     [Fact]
@@ -101,6 +107,7 @@ public class LevelTests : GameTest
         ReachCheckpoint();
         UI.instance.WatchVideo();
         Assert.Equal("advert", Flurry.Instance.events.Last().parameters["interactionType"]);
+        Step(2);
         Assert.Equal("Jungle2", LevelLoader.instance.lastCheckpoint.name);
         Assert.False(c.waitingForPlayer);
     }
@@ -149,11 +156,21 @@ public class LevelTests : GameTest
         Step(30);
         Assert.Equal(1, spy.shown);
 
-        GameData.instance.premium = true;
+        // After a failed preparation a death asks for a new ad, which the next death shows.
+        spy.gameObject.SendMessage("onInterstitialPreparedFailed", "1");
         Engine.Step(61);
         player.Kill();
         Step(30);
         Assert.Equal(1, spy.shown);
+        player.Kill();
+        Step(30);
+        Assert.Equal(2, spy.shown);
+
+        GameData.instance.premium = true;
+        Engine.Step(61);
+        player.Kill();
+        Step(30);
+        Assert.Equal(2, spy.shown);
     }
 
     [Fact]
@@ -206,6 +223,7 @@ public class LevelTests : GameTest
         Walk(0.5f, 10.5f, Direction.UP);
         StepUntil(() => UI.instance.endingScreen.activeSelf, 60);
         Assert.False(UI.instance.gameScreen.activeSelf);
+        Engine.Reset();
         Assert.True(GameData.instance.IsTempleCompleted(worlds[2]));
     }
 }

@@ -9,14 +9,6 @@ using Xunit;
 /// </summary>
 public class MechanismTests : GameTest
 {
-    class Switchable : MonoBehaviour, IActivatable
-    {
-        public bool on = true;
-
-        public void Activate() { on = true; }
-        public void Deactivate() { on = false; }
-    }
-
     [Fact]
     public void Camera()
     {
@@ -74,18 +66,19 @@ public class MechanismTests : GameTest
         Walk(20.5f, 2f, Direction.UP);
         StepUntil(() => door.open, 30);
         Assert.True(doorBox.isTrigger);
-        Assert.Equal(1, wire.speed);
         Assert.Equal(Direction.DOWN, player.direction);
 
         // Closing on the player kills it.
         Step(10);
         Walk(22.5f, 0.5f, Direction.UP);
-        door.Close();
+        button.CollisionWithPlayer(player, Vector2.down);
         Assert.Equal(1, GameData.instance.deaths);
         Assert.False(doorBox.isTrigger);
+        Assert.Equal(0, wire.speed);
 
         button.CollisionWithPlayer(player, Vector2.down);
         Assert.True(door.open);
+        Assert.Equal(1, wire.speed);
         LevelLoader.instance.RestartLevel();
         Assert.False(door.open);
         Assert.Equal(0, wire.speed);
@@ -150,45 +143,89 @@ public class MechanismTests : GameTest
     [Fact]
     public void MovingPaths()
     {
-        GameObject go = Thing("Mover", 0, 0);
-        var animator = go.AddComponent<Animator>();
-        var path = go.AddComponent<MovePath>();
-        path.moveSpeed = 5;
-        path.pauseTime = 0.2f;
-        path.pingPong = true;
-        path.animators = new[] { animator };
-        path.moveInstructions = new[] { Direction.RIGHT, Direction.UP, Direction.RIGHT }
-            .Select(d => new MovePath.MoveInstruction { direction = d, distance = 1 }).ToArray();
-        var stops = new List<Vector3>();
-        for (int i = 0; i < 200 && stops.Count < 7; i++)
+        // A ping-pong path and a looping one.
+        var animators = new Animator[2];
+        var stops = new[] { new List<Vector3>(), new List<Vector3>() };
+        for (int p = 0; p < 2; p++)
         {
-            float speed = animator.speed;
+            GameObject go = Thing("Mover", 0, 0);
+            animators[p] = go.AddComponent<Animator>();
+            var path = go.AddComponent<MovePath>();
+            path.moveSpeed = 5;
+            path.pauseTime = 0.2f;
+            path.pingPong = p == 0;
+            path.animators = new[] { animators[p] };
+            path.moveInstructions = new[] { Direction.RIGHT, Direction.UP, Direction.RIGHT }
+                .Select(d => new MovePath.MoveInstruction { direction = d, distance = 1 }).ToArray();
+        }
+        for (int i = 0; i < 100; i++)
+        {
+            float[] speeds = animators.Select(a => a.speed).ToArray();
             Step();
-            if (speed == 1 && animator.speed == 0)
+            for (int p = 0; p < 2; p++)
             {
-                stops.Add(go.transform.position);
+                if (speeds[p] == 1 && animators[p].speed == 0)
+                {
+                    stops[p].Add(animators[p].transform.position);
+                }
             }
         }
-        var expected = new[] { new Vector3(1, 0), new Vector3(1, 1), new Vector3(2, 1), new Vector3(1, 1), new Vector3(1, 0), new Vector3(0, 0), new Vector3(1, 0) };
-        Assert.Equal(expected, stops);
+        var pingPong = new[] { new Vector3(1, 0), new Vector3(1, 1), new Vector3(2, 1), new Vector3(1, 1), new Vector3(1, 0), new Vector3(0, 0), new Vector3(1, 0) };
+        Assert.Equal(pingPong, stops[0].Take(7));
+        var loop = new[] { new Vector3(1, 0), new Vector3(1, 1), new Vector3(2, 1), new Vector3(3, 1), new Vector3(3, 2) };
+        Assert.Equal(loop, stops[1].Take(5));
+    }
+
+    /// <summary>
+    /// A rotating block's sequence run while the switch is active.
+    /// </summary>
+    static RotatingBlockSequence Linked(MonoBehaviour activator)
+    {
+        GameObject go = Thing("Rotating", 30, 30);
+        go.AddComponent<RotatingBlock>();
+        var sequence = go.AddComponent<RotatingBlockSequence>();
+        sequence.moveInstructions = new[] { new RotatingBlockSequence.MoveInstruction { direction = Direction.UP, duration = 1 } };
+        var link = new GameObject("Link").AddComponent<Activator>();
+        link.activator = activator;
+        link.activatable = sequence;
+        return sequence;
     }
 
     [Fact]
     public void SwitchLinks()
     {
-        var pole = new GameObject("Pole").AddComponent<Pole>();
-        var target = new GameObject("Target").AddComponent<Switchable>();
-        var link = new GameObject("Link").AddComponent<Activator>();
-        link.activator = pole;
-        link.activatable = target;
+        StartGame();
+        RotatingBlockSequence onPole = Linked(LevelLoader.instance.currentLevel.GetComponentInChildren<Pole>());
+        Box(Thing("Block", 24.5f, 0.5f), false).gameObject.AddComponent<Block>();
+        GameObject face = Thing("Sticky", 24f, 0.5f);
+        face.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
+        Box(face, true, 0.4f);
+        var sticky = face.AddComponent<StickyEdge>();
+        sticky.direction = Direction.LEFT;
+        RotatingBlockSequence onSticky = Linked(sticky);
         Step();
-        Assert.False(target.on);
-        pole.PlayerHold(null);
+        Assert.False(Field<bool>(onPole, "active"));
+
+        Press();
+        StepUntil(() => player.state == Player.State.SwingingClockwise);
         Step();
-        Assert.True(target.on);
-        pole.PlayerLetGo(null);
+        Assert.True(Field<bool>(onPole, "active"));
+        GameInput.Instance.PointerUp();
+        StepUntil(() => player.state == Player.State.MovingForward);
         Step();
-        Assert.False(target.on);
+        Assert.False(Field<bool>(onPole, "active"));
+
+        Assert.False(Field<bool>(onSticky, "active"));
+        Walk(21.5f, 0.5f, Direction.RIGHT);
+        StepUntil(() => player.state == Player.State.StickingToWall);
+        Step(2);
+        Assert.True(Field<bool>(onSticky, "active"));
+        GameInput.Instance.PointerUp();
+        Step();
+        Press();
+        StepUntil(() => player.state == Player.State.MovingForward, 10);
+        Step();
+        Assert.False(Field<bool>(onSticky, "active"));
     }
 
     [Fact]

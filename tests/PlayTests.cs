@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using LANNEREL;
 using UnityEngine;
 using Xunit;
@@ -62,9 +63,10 @@ public class PlayTests : GameTest
         Assert.Equal("pole right", swap.renderer.sprite.name);
 
         GameInput.Instance.PointerUp();
-        Step(3);
-        Assert.Equal(Player.State.MovingForward, player.state);
+        StepUntil(() => player.state == Player.State.MovingForward);
         Assert.Equal(Direction.RIGHT, player.direction);
+        Step(5);
+        Assert.Equal(9.5f, player.transform.position.y, 1);
         Assert.Equal("pole", swap.renderer.sprite.name);
         Assert.False(pole.IsActive());
 
@@ -84,9 +86,6 @@ public class PlayTests : GameTest
         StepUntil(() => player.state == Player.State.Freeze);
         Assert.Equal(Direction.LEFT, player.direction);
         Assert.Equal(1, bounces);
-        var particles = GameObject.Find("Block particles(Clone)").GetComponent<ParticleSystem>();
-        Assert.True(particles.isPlaying);
-        Assert.Equal(4f, particles.transform.position.x, 3);
 
         Step(12);
         Assert.Equal(Player.State.MovingForward, player.state);
@@ -132,6 +131,17 @@ public class PlayTests : GameTest
         Assert.Equal(new Vector3(0.5f, 1.5f), player.transform.position);
         Step();
         Assert.Null(GameObject.Find("Explosion(Clone)"));
+
+        // Killed on a pole: back on the checkpoint, the player lets go and still waits.
+        Box(Thing("Danger", 1.5f, 9), false, 0.2f, 0.2f).gameObject.AddComponent<Danger>();
+        Walk(0.5f, 2, Direction.UP);
+        StepUntil(() => GameData.instance.deaths == 4);
+        Assert.True(player.right_hand.is_holding);
+        GameInput.Instance.PointerUp();
+        StepUntil(() => player.state == Player.State.WaitingForInput, 45);
+        Step(10);
+        Assert.Equal(Player.State.WaitingForInput, player.state);
+        Assert.False(player.right_hand.is_holding);
     }
 
     [Fact]
@@ -146,7 +156,6 @@ public class PlayTests : GameTest
         Assert.False(coin.gameObject.activeSelf);
         Assert.Equal(new[] { true }, GameData.instance.GetCollectables("Jungle1"));
         Assert.Equal(1, allCollected);
-        Assert.True(GameObject.Find("Coin particles(Clone)").GetComponent<ParticleSystem>().isPlaying);
         Assert.Contains(Analytics.Flurry.Instance.events, e => e.name == "allCoinsCollected" && e.parameters["levelName"] == "Jungle1");
 
         GameData.instance.UpdateCollectables("Jungle1", new[] { true });
@@ -203,6 +212,7 @@ public class PlayTests : GameTest
         Box(block, false);
         block.AddComponent<Block>();
         GameObject face = Thing("Sticky", 24f, 0.5f);
+        face.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
         Box(face, true, 0.4f);
         var sticky = face.AddComponent<StickyEdge>();
         sticky.direction = Direction.LEFT;
@@ -217,6 +227,7 @@ public class PlayTests : GameTest
         Press();
         Step(3);
         Assert.Equal(Player.State.MovingForward, player.state);
+        Assert.Equal(Direction.LEFT, player.direction);
         Assert.Null(player.transform.parent);
         Assert.False(sticky.IsActive());
     }
@@ -270,12 +281,13 @@ public class PlayTests : GameTest
         GameObject door = Thing("Door", 23.5f, 0.5f);
         door.transform.rotation = Quaternion.AngleAxis(90, Vector3.forward);
         Box(door, true);
-        door.AddComponent<Animator>();
+        var animator = door.AddComponent<Animator>();
         door.AddComponent<OneWayDoor>();
 
         Walk(26.5f, 0.5f, Direction.LEFT);
         StepUntil(() => player.transform.position.x < 21.5f, 60);
         Assert.Equal(0, bounces);
+        Assert.True(animator.GetBool("Open"));
 
         Walk(20.5f, 0.5f, Direction.RIGHT);
         StepUntil(() => bounces > 0, 30);
@@ -287,10 +299,24 @@ public class PlayTests : GameTest
     public void ParticlesAndWinTrigger()
     {
         StartGame();
+        var win = new GameObject("Win particles").AddComponent<ParticleSystem>();
+        typeof(Particles).GetField("winParticles", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Particles.Instance, win);
+        Press();
+        StepUntil(() => GameData.instance.GetCollectableCount() == 1);
+        var coin = GameObject.Find("Coin particles(Clone)").GetComponent<ParticleSystem>();
+        Assert.True(coin.isPlaying);
+        Assert.Equal(new Vector3(0.5f, 4.5f), coin.transform.position);
+
         GameObject trigger = Thing("Win", 22.5f, 0.5f);
         Box(trigger, true);
         trigger.AddComponent<WinParticleTrigger>();
+        Box(Thing("Block", 24.5f, 0.5f), false).gameObject.AddComponent<Block>();
         Walk(20.5f, 0.5f, Direction.RIGHT);
         StepUntil(() => SoundManager.instance.GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == "Confetti"), 30);
+        Assert.True(win.isPlaying);
+        StepUntil(() => player.state == Player.State.Freeze);
+        var block = GameObject.Find("Block particles(Clone)").GetComponent<ParticleSystem>();
+        Assert.True(block.isPlaying);
+        Assert.Equal(24f, block.transform.position.x, 3);
     }
 }

@@ -68,14 +68,16 @@ public class ServicesTests : GameTest
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         var animated = Thing("Animated", 100, 0).AddComponent<AnimatorSFX>();
+        var clip = animated.gameObject.AddComponent<Animator>();
+        clip.AddEvent("Step", "PlaySFX", 0, "A");
         sources[1].Stop();
-        animated.PlaySFX("A");
-        Step();
+        clip.SetTrigger("Step");
+        Step(2);
         Assert.False(sources[1].isPlaying);
         animated.transform.position = Vector3.zero;
-        animated.PlaySFX("A");
-        Step();
-        Assert.True(sources[1].isPlaying);
+        clip.SetTrigger("Step");
+        Step(2);
+        Assert.True(sources[1].isPlaying && sources[1].clip.name == "A");
     }
 
     [Fact]
@@ -94,6 +96,19 @@ public class ServicesTests : GameTest
         Assert.Same(localised.ChineseFontFile, text.font);
 
         Application.systemLanguage = SystemLanguage.English;
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.Equal("Hold to swing", text.text);
+        Assert.Same(localised.RomanFontFile, text.font);
+
+        Application.systemLanguage = SystemLanguage.ChineseTraditional;
+        go.SetActive(false);
+        go.SetActive(true);
+        Assert.Equal("按住\n開始回轉", text.text);
+        Assert.Same(localised.ChineseFontFile, text.font);
+
+        // A language the text has no column for.
+        Application.systemLanguage = (SystemLanguage)100;
         go.SetActive(false);
         go.SetActive(true);
         Assert.Equal("Hold to swing", text.text);
@@ -121,6 +136,17 @@ public class ServicesTests : GameTest
         reported.Clear();
         Raise(typeof(CrumblingBlock), "e_Crumble");
         Assert.Empty(reported);
+
+        // Every coin: the last world's achievement and the one for all worlds.
+        foreach (WorldDefinition world in WorldDefinition.GetAllDefinitions())
+        {
+            foreach (string level in world.levels)
+            {
+                GameData.instance.UpdateCollectables(level, new[] { true });
+            }
+        }
+        Assert.True(reported.ContainsKey("CgkIiYf6tecdEAIQBw"));
+        Assert.True(reported.ContainsKey("CgkIiYf6tecdEAIQCA"));
     }
 
     [Fact]
@@ -132,9 +158,10 @@ public class ServicesTests : GameTest
         Step();
         bool closed = false;
         YumiManager.ShowInterstitial().ThenDo(() => closed = true);
+        Assert.Equal(1, spy.shown);
+        Assert.False(closed);
         Step(2);
         Assert.True(closed);
-        Assert.Equal(1, spy.shown);
 
         // Not prepared: nothing is shown and the promise resolves at once.
         yumi.SendMessage("onInterstitialPreparedFailed", "1");
@@ -146,6 +173,7 @@ public class ServicesTests : GameTest
         YumiManager.UpdateVideoStatus();
         Assert.True(YumiManager.VideoReady);
         YumiManager.ShowVideo();
+        Step(2);
         Assert.True(YumiManager.LastVideoSuccess);
     }
 

@@ -304,12 +304,12 @@ namespace LANNEREL
                 }
             }
 
+            saveFile.data[id].allCollected = true;
+
             if(e_collectedAll != null)
             {
                 e_collectedAll(id);
             }
-            
-            saveFile.data[id].allCollected = true;
         }
 
         public static event Action<int> e_updateCollectableCount;

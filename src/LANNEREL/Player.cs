@@ -159,6 +159,8 @@ namespace LANNEREL
 
             if (left_hand.is_holding) HandExitPole(left_hand.pole, left_hand);
             if (right_hand.is_holding) HandExitPole(right_hand.pole, right_hand);
+            // Letting go of a pole asks to move on, but after a respawn the player waits for a touch.
+            nextState = State.WaitingForInput;
 
             // wait for until next state
             while (nextState == State.WaitingForInput)

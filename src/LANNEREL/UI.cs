@@ -56,16 +56,26 @@ namespace LANNEREL
             endingScreen.SetActive(state == BaseState.ending);
             transitionScreen.SetActive(false);
             checkpointPanel.SetActive(false);
+
+            // The last world unlocks nothing, so its completed temple is saved here.
+            if (state == BaseState.ending)
+            {
+                Singleton<GameData>.instance.Save();
+            }
         }
 
         public void DeathReset()
         {
             Singleton<LevelLoader>.instance.RestartLevel();
 
-            if (!Singleton<GameData>.instance.premium && YumiManager.InterstitialReady &&
+            if (!Singleton<GameData>.instance.premium &&
                 Time.time - lastInterstitialTime >= Singleton<RemoteConfig>.instance.GetInterstitialTimer())
             {
-                lastInterstitialTime = Time.time;
+                // With no ad ready, ShowInterstitial asks for one and the timer stays run out.
+                if (YumiManager.InterstitialReady)
+                {
+                    lastInterstitialTime = Time.time;
+                }
                 YumiManager.ShowInterstitial();
             }
         }
@@ -79,6 +89,13 @@ namespace LANNEREL
         {
             if (unlocked)
             {
+                return;
+            }
+
+            // The tutorial is no level of a world: its checkpoint opens free and unlocks nothing.
+            if (Singleton<LevelLoader>.instance.TutorialLoaded)
+            {
+                c.SetUnlocked(true);
                 return;
             }
 

@@ -17,13 +17,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         static readonly Dictionary<string, int> hashes = new Dictionary<string, int>();
-        internal static readonly List<(Animator animator, float time, string message)> events = new List<(Animator, float, string)>();
+        internal static readonly List<(Animator animator, float time, string message, string parameter)> events = new List<(Animator, float, string, string)>();
 
         public float speed = 1;
 
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         [SerializeField]
-        Dictionary<int, (string message, float delay)> triggerEvents = new Dictionary<int, (string, float)>();
+        Dictionary<int, (string message, float delay, string parameter)> triggerEvents = new Dictionary<int, (string, float, string)>();
         AnimatorStateInfo state;
 
         public static int StringToHash(string name)
@@ -44,21 +44,24 @@ namespace UnityEngine
 
         public void SetTrigger(int id)
         {
-            (string message, float delay) e;
+            // A trigger stays set until a transition uses it, and no transition runs here.
+            bools[id] = true;
+            (string message, float delay, string parameter) e;
             if (triggerEvents.TryGetValue(id, out e))
             {
-                events.Add((this, Time.time + e.delay, e.message));
+                events.Add((this, Time.time + e.delay, e.message, e.parameter));
             }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return state; }
 
         /// <summary>
-        /// Host: the trigger's clip sends message to this object delay seconds after it is set.
+        /// Host: the trigger's clip sends message, with its string parameter if any, to this object
+        /// delay seconds after it is set.
         /// </summary>
-        public void AddEvent(string trigger, string message, float delay)
+        public void AddEvent(string trigger, string message, float delay, string parameter = null)
         {
-            triggerEvents[StringToHash(trigger)] = (message, delay);
+            triggerEvents[StringToHash(trigger)] = (message, delay, parameter);
         }
 
         /// <summary>
@@ -76,7 +79,7 @@ namespace UnityEngine
                 events.Remove(e);
                 if (e.animator && e.animator.gameObject.activeInHierarchy)
                 {
-                    e.animator.gameObject.SendMessage(e.message);
+                    e.animator.gameObject.SendMessage(e.message, e.parameter);
                 }
             }
         }
