@@ -95,6 +95,20 @@ public abstract class GameTest
     }
 
     /// <summary>
+    /// A block at (24.5, 0.5) whose left face sticks, turned so that its right points out of the wall.
+    /// </summary>
+    protected static StickyEdge StickyWall()
+    {
+        Box(Thing("Block", 24.5f, 0.5f), false).gameObject.AddComponent<Block>();
+        GameObject face = Thing("Sticky", 24f, 0.5f);
+        face.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
+        Box(face, true, 0.4f);
+        var sticky = face.AddComponent<StickyEdge>();
+        sticky.direction = Direction.LEFT;
+        return sticky;
+    }
+
+    /// <summary>
     /// Raises a static event of the game as its class does.
     /// </summary>
     protected static void Raise(Type type, string name, params object[] args)

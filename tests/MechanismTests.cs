@@ -196,13 +196,7 @@ public class MechanismTests : GameTest
     {
         StartGame();
         RotatingBlockSequence onPole = Linked(LevelLoader.instance.currentLevel.GetComponentInChildren<Pole>());
-        Box(Thing("Block", 24.5f, 0.5f), false).gameObject.AddComponent<Block>();
-        GameObject face = Thing("Sticky", 24f, 0.5f);
-        face.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
-        Box(face, true, 0.4f);
-        var sticky = face.AddComponent<StickyEdge>();
-        sticky.direction = Direction.LEFT;
-        RotatingBlockSequence onSticky = Linked(sticky);
+        RotatingBlockSequence onSticky = Linked(StickyWall());
         Step();
         Assert.False(Field<bool>(onPole, "active"));
 

@@ -208,18 +208,11 @@ public class PlayTests : GameTest
     public void StickyEdges()
     {
         StartGame();
-        GameObject block = Thing("Block", 24.5f, 0.5f);
-        Box(block, false);
-        block.AddComponent<Block>();
-        GameObject face = Thing("Sticky", 24f, 0.5f);
-        face.transform.rotation = Quaternion.AngleAxis(180, Vector3.forward);
-        Box(face, true, 0.4f);
-        var sticky = face.AddComponent<StickyEdge>();
-        sticky.direction = Direction.LEFT;
+        StickyEdge sticky = StickyWall();
         Walk(21.5f, 0.5f, Direction.RIGHT);
         StepUntil(() => player.state == Player.State.StickingToWall);
         Step(2);
-        Assert.Equal(face.transform, player.transform.parent);
+        Assert.Equal(sticky.transform, player.transform.parent);
         Assert.True(sticky.IsActive());
 
         GameInput.Instance.PointerUp();
