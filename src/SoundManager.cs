@@ -81,6 +81,11 @@ public class SoundManager : Singleton<SoundManager>
             return;
         }
 
+        if (backingSource == null)
+        {
+            Init();
+        }
+
         for (int i = 0; i < clips.Length; i++)
         {
             if (clips[i].name == id)

@@ -214,6 +214,7 @@ public class LevelTests : GameTest
         Walk(0.5f, 10.5f, Direction.UP);
         StepUntil(() => LevelLoader.instance.currentLevel.name == "Purple1", 60);
         Assert.True(GameData.instance.IsTempleCompleted(worlds[0]));
+        Assert.True(GameData.instance.IsCurrentLevelLatest());
         Assert.False(UI.instance.transitionScreen.activeSelf);
 
         GameData.instance.selectedWorld = worlds[2];

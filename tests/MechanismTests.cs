@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using LANNEREL;
 using UnityEngine;
 using Xunit;
@@ -127,8 +128,17 @@ public class MechanismTests : GameTest
                 Assert.Equal(Direction.UP, edge.direction);
             }
         }
-        Assert.Equal(new[] { "0", "1", "2", "2 back", "1 back", "0", "1" }, pingPongOrder.Take(7));
+        Assert.Equal(new[] { "0", "1", "2", "1 back", "0", "1" }, pingPongOrder.Take(6));
         Assert.Equal(new[] { "0", "1", "2", "0", "1" }, loopOrder.Take(5));
+
+        // A block placed in a level facing left keeps that facing when the level is loaded.
+        var prefab = new GameObject("Facing left");
+        prefab.SetActive(false);
+        var facing = prefab.AddComponent<RotatingBlock>();
+        typeof(RotatingBlock).GetField("direction", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(facing, Direction.LEFT);
+        GameObject placed = Object.Instantiate(prefab);
+        placed.SetActive(true);
+        Assert.Equal(DirectionUtility.DirectionToQuaternion(Direction.LEFT), placed.transform.rotation);
     }
 
     static void Record(List<string> order, RotatingBlockSequence sequence)
@@ -222,20 +232,30 @@ public class MechanismTests : GameTest
         Assert.False(Field<bool>(onSticky, "active"));
     }
 
-    [Fact]
-    public void Tutorial()
+    /// <summary>
+    /// A tutorial with two points on the way to the first pole.
+    /// </summary>
+    static TutorialController BuildTutorial(out GameObject[] points)
     {
         StartGame();
+        points = new[] { Thing("Point 1", 0, 0), Thing("Point 2", 0, 0) };
         GameObject tutorialObject = Thing("Tutorial", 0.5f, 3.5f);
         Box(tutorialObject, true, 1, 0.4f);
         tutorialObject.AddComponent<Animator>();
         var tutorial = tutorialObject.AddComponent<TutorialController>();
-        GameObject[] points = { Thing("Point 1", 0, 0), Thing("Point 2", 0, 0) };
         tutorial._points = points.ToList();
         tutorial._endObject = Thing("End", 0, 0);
         tutorial._holdObject = Thing("Hold", 0, 0);
         tutorial._letGoObject = Thing("Let go", 0, 0);
         Step();
+        return tutorial;
+    }
+
+    [Fact]
+    public void Tutorial()
+    {
+        GameObject[] points;
+        TutorialController tutorial = BuildTutorial(out points);
         Assert.False(points[1].activeSelf);
 
         Press();
@@ -264,5 +284,21 @@ public class MechanismTests : GameTest
         Step();
         Assert.True(tutorial._holdObject.activeSelf);
         Assert.False(tutorial._letGoObject.activeSelf);
+    }
+
+    [Fact]
+    public void TutorialClearedBeforeThePole()
+    {
+        GameObject[] points;
+        TutorialController tutorial = BuildTutorial(out points);
+        Press();
+        StepUntil(() => tutorial._player != null, 60);
+        Object.Destroy(points[0]);
+        Step(2);
+        Object.Destroy(points[1]);
+        StepUntil(() => player.state == Player.State.SwingingClockwise, 60);
+        Step(10);
+        GameInput.Instance.PointerUp();
+        StepUntil(() => player.state == Player.State.MovingForward, 30);
     }
 }

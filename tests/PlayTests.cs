@@ -46,6 +46,8 @@ public class PlayTests : GameTest
         Assert.True(player.transform.position.y > 4);
         Assert.Equal(0.5f, player.transform.position.x, 1);
         Assert.Equal(player.SPEED_NORMAL, player.speed);
+        // Reaching at nothing: half way.
+        Assert.Equal(0.375f, player.right_hand.transform.localPosition.x, 3);
     }
 
     [Fact]

@@ -25,11 +25,11 @@ public class ServicesTests : GameTest
         var sound = new GameObject("Sound").AddComponent<SoundManager>();
         sound.numberOfSources = 2;
         sound.clips = new[] { "A", "B" }.Select(n => new SoundManager.Clip { name = n, clip = new AudioClip { name = n } }).ToArray();
-        Step();
-        AudioSource[] sources = sound.GetComponentsInChildren<AudioSource>();
+        // Asked before its Start.
         sound.PlayClip("A");
         sound.PlayClip("A");
         sound.PlayClip("B");
+        AudioSource[] sources = sound.GetComponentsInChildren<AudioSource>();
         Step();
         Assert.True(sources[0].isPlaying && sources[0].clip.name == "A");
         Assert.True(sources[1].isPlaying && sources[1].clip.name == "B");

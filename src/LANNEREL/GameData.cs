@@ -118,10 +118,11 @@ namespace LANNEREL
             
             foreach(string save in loadQueue)
             {
+                FileStream file = null;
                 try
                 {
                     BinaryFormatter bf = new BinaryFormatter();
-                    FileStream file = new FileStream(save, FileMode.Open);
+                    file = new FileStream(save, FileMode.Open);
                     saveFile = (SaveFile)bf.Deserialize(file);
 
                     selectedWorld = WorldDefinition.GetDefinition(saveFile.selectedWorld);
@@ -134,6 +135,8 @@ namespace LANNEREL
                 catch(Exception e)
                 {
                     Debug.LogWarning("Failed to load save file: " + e);
+                    if (file != null)
+                        file.Close();
                     saveFile = new SaveFile();
                     selectedWorld = WorldDefinition.GetAllDefinitions()[0];
                 }
@@ -254,6 +257,7 @@ namespace LANNEREL
             {
                 selectedWorld = worlds[definitionIndex + 1];
                 selectedLevel = 0;
+                saveFile.latestLevel = 0;
                 UnlockLevel(selectedWorld.levels[0]);
                 return true;
             }

@@ -32,7 +32,7 @@ namespace LANNEREL
         /// </summary>
         private float max_reach = 0.5f;
         private float min_reach = 0.25f;
-        private float half_reach = 0.5f;
+        private float half_reach = 0.375f;
 
         private float m_reach_amount = 0.35f;
         private float reach_circle_cast_radius = 0.35f;
@@ -75,7 +75,7 @@ namespace LANNEREL
             {
                 // A zero-direction cast with zero distance acts as an overlap test of the circle
                 // at the hand's position.
-                if (Physics2D.CircleCast(transform.position, reach_circle_cast_radius, Vector2.zero, 0f, ~pole_layer_index).collider != null)
+                if (Physics2D.CircleCast(transform.position, reach_circle_cast_radius, Vector2.zero, 0f, 1 << pole_layer_index).collider != null)
                 {
                     range = max_reach;
                 }

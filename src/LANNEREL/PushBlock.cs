@@ -97,6 +97,7 @@ namespace LANNEREL
         /// </summary>
         void Reset()
         {
+            StopAllCoroutines();
             transform.localPosition = startPos;
         }
     }

@@ -14,6 +14,7 @@ namespace LANNEREL
         public Edge[] edges;
         public Animator[] animators;
 
+        [SerializeField]
         Direction direction;
         void Awake()
         {

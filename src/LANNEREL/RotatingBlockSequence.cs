@@ -41,8 +41,7 @@ namespace LANNEREL
         }
 
         /// <summary>
-        /// Ping-pong with three steps goes 0,1,2,1,0,1… . The end index repeats once, because the
-        /// decrement undoes the overshoot to 3. Otherwise it wraps to 0.
+        /// Ping-pong with three steps goes 0,1,2,1,0,1… . Otherwise it wraps to 0.
         /// </summary>
         void GetNextInstruction()
         {
@@ -71,8 +70,8 @@ namespace LANNEREL
                 {
                     if (pingPong)
                     {
-                        currentInstruction--;
-                        reversed = true;
+                        currentInstruction = Mathf.Max(currentInstruction - 2, 0);
+                        reversed = currentInstruction > 0;
                     }
                     else
                     {

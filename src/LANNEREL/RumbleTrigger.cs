@@ -14,7 +14,7 @@ namespace LANNEREL
         {
             Vector3 posVp = Camera.main.WorldToViewportPoint(transform.position);
 
-            if (playOffScreen || posVp.x > -0.3f && posVp.x < 1.3f && posVp.y > 0.1f && posVp.y < 1.1f)
+            if (playOffScreen || posVp.x > -0.3f && posVp.x < 1.3f && posVp.y > -0.1f && posVp.y < 1.1f)
             {
                 GameCamera.instance.Rumble(duration);
             }

@@ -98,7 +98,7 @@ namespace LANNEREL
 
             // Blocks letting go of the pole until the tutorial ends; Update clears this flag when
             // the last point is gone.
-            _player.cantLetGo = true;
+            _player.cantLetGo = !_tutorialEnded;
 
             // Waits for Update to set _tutorialEnded, not for anything the player does.
             while (!_tutorialEnded)
@@ -162,6 +162,7 @@ namespace LANNEREL
             if (_endObject == null || _points == null || _points.Count == 0)
             {
                 DestroyImmediate(gameObject);
+                return;
             }
             else
             {

@@ -75,7 +75,7 @@ namespace LANNEREL
         /// </summary>
         public int GetWorldIndex()
         {
-            return System.Array.IndexOf(defs, this);
+            return defs == null ? -1 : System.Array.IndexOf(defs, this);
         }
     }
 }

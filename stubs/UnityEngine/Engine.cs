@@ -420,6 +420,14 @@ namespace UnityEngine
             }
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner)
+        {
+            foreach (Coroutine c in coroutines.Where(r => r.owner == owner))
+            {
+                StopCoroutine(c);
+            }
+        }
+
         /// <summary>
         /// Coroutines end with their object's deactivation or destruction.
         /// </summary>

@@ -318,6 +318,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(routine); }
+
+        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 
     public class ScriptableObject : Object
