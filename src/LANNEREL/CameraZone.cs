@@ -55,7 +55,7 @@ namespace LANNEREL
         {
             if (other.tag == "Player")
             {
-                Singleton<GameCamera>.instance.AddZone(this);
+                GameCamera.instance.AddZone(this);
 
                 if (e_playerEntered != null)
                 {
@@ -70,7 +70,7 @@ namespace LANNEREL
 
             if (other.tag == "Player")
             {
-                Singleton<GameCamera>.instance.RemoveZone(this);
+                GameCamera.instance.RemoveZone(this);
             }
 
         }

@@ -27,7 +27,7 @@ namespace LANNEREL
             thisLevel = GetComponentInParent<Level>();
             animator = GetComponentInChildren<Animator>();
 
-            SetUnlocked(Singleton<GameData>.instance.IsLevelUnlocked(thisLevel));
+            SetUnlocked(GameData.instance.IsLevelUnlocked(thisLevel));
 
             numCheckPoints++;
         }
@@ -90,14 +90,14 @@ namespace LANNEREL
         
         public int GetValue()
         {
-            WorldDefinition world = Singleton<GameData>.instance.selectedWorld;
+            WorldDefinition world = GameData.instance.selectedWorld;
             if (world.GetWorldIndex() == 0 && world.GetLevelIndex(thisLevel.gameObject.name) < 2)
             {
                 return 5;
             }
             else
             {
-                return Singleton<RemoteConfig>.instance.GetCheckpointCost();
+                return RemoteConfig.instance.GetCheckpointCost();
             }
         }
 

@@ -54,7 +54,7 @@ namespace LANNEREL
                 }
                 Particles.Instance.PlayCollectableParticles(transform.position);
                 if (!string.IsNullOrEmpty(collectionSFX))
-                    Singleton<SoundManager>.instance.PlayClip(collectionSFX);
+                    SoundManager.instance.PlayClip(collectionSFX);
             }
         }
     }

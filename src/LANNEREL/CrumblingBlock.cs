@@ -30,7 +30,7 @@ namespace LANNEREL
             animator.SetBool(crumbleHash, true);
             _collider.enabled = false;
             // Every collision crumbles the block, not only collisions with the player.
-            Singleton<GameCamera>.instance.Rumble();
+            GameCamera.instance.Rumble();
             if (e_Crumble != null)
             {
                 e_Crumble();

@@ -70,7 +70,7 @@ namespace LANNEREL
             // sides; y has its lower limit at +0.1, not −0.1.
             if (pos.x > -.1f && pos.x < 1.1f && pos.y > .1f && pos.y < 1.1f)
             {
-                Singleton<GameCamera>.instance.Rumble();
+                GameCamera.instance.Rumble();
             }
         }
     }

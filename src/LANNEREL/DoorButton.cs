@@ -32,8 +32,8 @@ namespace LANNEREL
                         a.speed = 1;
                     }
 
-                    Singleton<GameCamera>.instance.Rumble(.5f);
-                    Singleton<SoundManager>.instance.PlayClip("DoorSlide");
+                    GameCamera.instance.Rumble(.5f);
+                    SoundManager.instance.PlayClip("DoorSlide");
                 }
 
                 else
@@ -44,8 +44,8 @@ namespace LANNEREL
                     {
                         a.speed = 0;
                     }
-                    Singleton<GameCamera>.instance.Rumble(.5f);
-                    Singleton<SoundManager>.instance.PlayClip("DoorSlide");
+                    GameCamera.instance.Rumble(.5f);
+                    SoundManager.instance.PlayClip("DoorSlide");
                 }
             }
 

@@ -37,23 +37,23 @@ namespace LANNEREL
         {
             if (e_worldFinished != null)
             {
-                e_worldFinished(Singleton<GameData>.instance.selectedWorld);
+                e_worldFinished(GameData.instance.selectedWorld);
             }
 
-            bool success = Singleton<GameData>.instance.UnlockNextWorld();
+            bool success = GameData.instance.UnlockNextWorld();
 
             if (success)
             {
                 
-                Singleton<UI>.instance.SetTransition(true, delegate ()
+                UI.instance.SetTransition(true, delegate ()
                 {
-                    Singleton<LevelLoader>.instance.LoadFromGameData();
-                    Singleton<UI>.instance.SetTransition(false);
+                    LevelLoader.instance.LoadFromGameData();
+                    UI.instance.SetTransition(false);
                 });
             }
             else
             {
-                Singleton<UI>.instance.SetBaseState(UI.BaseState.ending);
+                UI.instance.SetBaseState(UI.BaseState.ending);
             }
         }
     }

@@ -30,8 +30,8 @@ namespace LANNEREL
         public void AllCoinsCollected()
         {
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
-            dictionary.Add("levelName", Singleton<LevelLoader>.instance.currentLevel.name);
-            dictionary.Add("latestLevel", Singleton<GameData>.instance.IsCurrentLevelLatest());
+            dictionary.Add("levelName", LevelLoader.instance.currentLevel.name);
+            dictionary.Add("latestLevel", GameData.instance.IsCurrentLevelLatest());
             dictionary.Add("buildType", buildType);
             Debug.Log("Logged flurry event allCoinsCollected: " + Flurry.Instance.LogEvent("allCoinsCollected", dictionary.ToDictionary(p => p.Key, p => p.Value.ToString())));
         }
@@ -46,7 +46,7 @@ namespace LANNEREL
         public void SendCheckpointInteraction(CheckpointInteraction i, bool enoughCoins)
         {
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
-            dictionary.Add("levelName", Singleton<LevelLoader>.instance.currentLevel.name);
+            dictionary.Add("levelName", LevelLoader.instance.currentLevel.name);
             dictionary.Add("interactionType", i.ToString());
             dictionary.Add("enoughCoins", enoughCoins);
             Debug.Log("Logged flurry event checkpointInteraction: " + Flurry.Instance.LogEvent("checkpointInteraction", dictionary.ToDictionary(p => p.Key, p => p.Value.ToString())));

@@ -35,7 +35,7 @@ namespace LANNEREL
         {
             collectables = new List<Collectable>(GetComponentsInChildren<Collectable>());
             // Saved data is looked up by object name, which is why Awake strips "(Clone)" first.
-            collected = Singleton<GameData>.instance.GetCollectables(gameObject.name);
+            collected = GameData.instance.GetCollectables(gameObject.name);
             int numCollectables = collectables.Count;
 
             // A missing or differently sized saved array is replaced with all false, discarding
@@ -81,8 +81,8 @@ namespace LANNEREL
             int index = collectables.IndexOf(c);
             collected[index] = true;
             c.gameObject.SetActive(false);
-            Singleton<GameData>.instance.UpdateCollectables(gameObject.name, collected);
-            Singleton<GameData>.instance.UpdateCollectableCount(c.value);
+            GameData.instance.UpdateCollectables(gameObject.name, collected);
+            GameData.instance.UpdateCollectableCount(c.value);
         }
     }
 

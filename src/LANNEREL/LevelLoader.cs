@@ -29,7 +29,7 @@ namespace LANNEREL
 
             // Subscribed for the life of this object and never removed.
             CheckPoint.e_playerEntered += HandleCheckpointEnter;
-            _analytics = Singleton<LANNERELAnalytics>.instance;
+            _analytics = LANNERELAnalytics.instance;
         }
         
         /// <summary>
@@ -51,15 +51,15 @@ namespace LANNEREL
         {
             DestroyAllLevels();
             
-            var world = Singleton<GameData>.instance.selectedWorld;
-            Singleton<GameCamera>.instance.backgroundSprite.sprite = world.levelBackgroundSprite;
+            var world = GameData.instance.selectedWorld;
+            GameCamera.instance.backgroundSprite.sprite = world.levelBackgroundSprite;
 
             // Loading a world level also makes it the checkpoint level.
-            lastCheckpoint = currentLevel = LoadLevel(world.levels[Singleton<GameData>.instance.selectedLevel]);
+            lastCheckpoint = currentLevel = LoadLevel(world.levels[GameData.instance.selectedLevel]);
 
-            if (Singleton<GameData>.instance.selectedLevel + 1 < world.levels.Length)
+            if (GameData.instance.selectedLevel + 1 < world.levels.Length)
             {
-                nextLevel = LoadLevel(Singleton<GameData>.instance.selectedWorld.GetNextLevel(currentLevel.name));
+                nextLevel = LoadLevel(GameData.instance.selectedWorld.GetNextLevel(currentLevel.name));
                 // Places the next level so its entrance meets the current exit. Example: exit at
                 // (10,0) and entrance local position (-2,0) put the next level at (12,0).
                 nextLevel.transform.position = currentLevel.exit.transform.position - nextLevel.entrance.transform.localPosition;
@@ -91,7 +91,7 @@ namespace LANNEREL
 
             _analytics.CompleteCurrentLevel(currentLevel.name);
             // The death count restarts for each level reached.
-            Singleton<GameData>.instance.deaths = 0;
+            GameData.instance.deaths = 0;
             currentLevel = nextLevel; //set the newly approached level to current
             
             SetNextLevel();
@@ -107,7 +107,7 @@ namespace LANNEREL
 
         private void SetNextLevel()
         {
-            string next = Singleton<GameData>.instance.selectedWorld.GetNextLevel(currentLevel.name);
+            string next = GameData.instance.selectedWorld.GetNextLevel(currentLevel.name);
 
             if (!string.IsNullOrEmpty(next))
             {
@@ -133,8 +133,8 @@ namespace LANNEREL
                 Destroy(lastCheckpoint.gameObject);
                 lastCheckpoint = currentLevel;
             }
-            if (!Singleton<GameData>.instance.IsLevelUnlocked(currentLevel.name))
-                Singleton<GameData>.instance.UnlockLevel(currentLevel.name);
+            if (!GameData.instance.IsLevelUnlocked(currentLevel.name))
+                GameData.instance.UnlockLevel(currentLevel.name);
             
             // Frees assets from levels just destroyed.
             Resources.UnloadUnusedAssets();
@@ -157,7 +157,7 @@ namespace LANNEREL
             if (level)
             {
                 if (level.backgroundMusic)
-                    Singleton<SoundManager>.instance.PlayBacking(level.backgroundMusic);
+                    SoundManager.instance.PlayBacking(level.backgroundMusic);
 
                 if (level.checkPoint)
                 {

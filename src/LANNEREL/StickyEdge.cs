@@ -25,7 +25,7 @@ namespace LANNEREL
         {
             _player = player;
             _player.transform.SetParent(transform);
-            Singleton<SoundManager>.instance.PlayClip("Sticky");
+            SoundManager.instance.PlayClip("Sticky");
             // Waits one frame after parenting before it zeroes the local position and rotation.
             yield return null;
             _player.transform.localPosition = Vector3.zero;

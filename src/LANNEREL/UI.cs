@@ -25,8 +25,8 @@ namespace LANNEREL
 
         void Start()
         {
-            Singleton<GooglePlayManager>.instance.Authenticate();
-            Singleton<LevelLoader>.instance.LoadFromGameData();
+            GooglePlayManager.instance.Authenticate();
+            LevelLoader.instance.LoadFromGameData();
 
             // After the level loader's own handler, so the chain has moved on before an answer
             // unlocks the checkpoint's level.
@@ -60,16 +60,16 @@ namespace LANNEREL
             // The last world unlocks nothing, so its completed temple is saved here.
             if (state == BaseState.ending)
             {
-                Singleton<GameData>.instance.Save();
+                GameData.instance.Save();
             }
         }
 
         public void DeathReset()
         {
-            Singleton<LevelLoader>.instance.RestartLevel();
+            LevelLoader.instance.RestartLevel();
 
-            if (!Singleton<GameData>.instance.premium &&
-                Time.time - lastInterstitialTime >= Singleton<RemoteConfig>.instance.GetInterstitialTimer())
+            if (!GameData.instance.premium &&
+                Time.time - lastInterstitialTime >= RemoteConfig.instance.GetInterstitialTimer())
             {
                 // With no ad ready, ShowInterstitial asks for one and the timer stays run out.
                 if (YumiManager.InterstitialReady)
@@ -82,7 +82,7 @@ namespace LANNEREL
 
         void HandleLevelUnlocked(string id)
         {
-            Singleton<GameData>.instance.Save();
+            GameData.instance.Save();
         }
 
         void HandleCheckpointEnter(CheckPoint c, bool unlocked)
@@ -93,7 +93,7 @@ namespace LANNEREL
             }
 
             // The tutorial is no level of a world: its checkpoint opens free and unlocks nothing.
-            if (Singleton<LevelLoader>.instance.TutorialLoaded)
+            if (LevelLoader.instance.TutorialLoaded)
             {
                 c.SetUnlocked(true);
                 return;
@@ -102,7 +102,7 @@ namespace LANNEREL
             checkPoint = c;
 
             // Premium unlocks checkpoints as they are reached, before the checkpoint would wait.
-            if (Singleton<GameData>.instance.premium)
+            if (GameData.instance.premium)
             {
                 Unlock();
                 return;
@@ -114,7 +114,7 @@ namespace LANNEREL
 
         bool EnoughCoins()
         {
-            return Singleton<GameData>.instance.GetCollectableCount() >= checkPoint.GetValue();
+            return GameData.instance.GetCollectableCount() >= checkPoint.GetValue();
         }
 
         /// <summary>
@@ -123,11 +123,11 @@ namespace LANNEREL
         public void PayCoins()
         {
             bool enough = EnoughCoins();
-            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.coins, enough);
+            LANNERELAnalytics.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.coins, enough);
 
             if (enough)
             {
-                Singleton<GameData>.instance.UpdateCollectableCount(-checkPoint.GetValue());
+                GameData.instance.UpdateCollectableCount(-checkPoint.GetValue());
                 Unlock();
             }
 
@@ -139,7 +139,7 @@ namespace LANNEREL
         /// </summary>
         public void WatchVideo()
         {
-            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.advert, EnoughCoins());
+            LANNERELAnalytics.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.advert, EnoughCoins());
 
             YumiManager.ShowVideo().ThenDo(delegate ()
             {
@@ -157,14 +157,14 @@ namespace LANNEREL
         /// </summary>
         public void Dismiss()
         {
-            Singleton<LANNERELAnalytics>.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.dismiss, EnoughCoins());
+            LANNERELAnalytics.instance.SendCheckpointInteraction(LANNERELAnalytics.CheckpointInteraction.dismiss, EnoughCoins());
             CloseCheckpoint();
         }
 
         void Unlock()
         {
             checkPoint.SetUnlocked(true);
-            Singleton<LevelLoader>.instance.SetCurrentLevel();
+            LevelLoader.instance.SetCurrentLevel();
         }
 
         void CloseCheckpoint()
