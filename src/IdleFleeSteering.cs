@@ -8,7 +8,7 @@ public class IdleFleeSteering : MonoBehaviour {
     Rigidbody2D _rigidBody;
 
 	CircleCollider2D _collider;
-	float _fleeAccelaration = 500f;
+	float _fleeAcceleration = 500f;
 	float _seekAcceleration = 200f;
 	float _detectRadius = 1.5f;
 	float _idleRadius = 0.125f;
@@ -33,7 +33,7 @@ public class IdleFleeSteering : MonoBehaviour {
         }
 		
 		// start from home
-		_target = _home = (Vector3) transform.position;
+		_target = _home = transform.position;
 
 		// set the seek state
 		_currentState = Seek();
@@ -51,10 +51,10 @@ public class IdleFleeSteering : MonoBehaviour {
 	}
 
 	IEnumerator Seek() {
-		while (!(_nextState != null)) {
+		while (_nextState == null) {
             // steer towards target
 
-            _rigidBody.AddForce((Vector3) ((_target - transform.position).normalized * _seekAcceleration * Time.deltaTime));
+            _rigidBody.AddForce((_target - transform.position).normalized * _seekAcceleration * Time.deltaTime);
 			_rigidBody.velocity = Vector3.ClampMagnitude(_rigidBody.velocity, MAX_SEEK_SPEED);
 			yield return null;
 
@@ -69,9 +69,9 @@ public class IdleFleeSteering : MonoBehaviour {
 	}
 
 	IEnumerator Flee(Transform t) {
-		while (!(_nextState != null)) {
+		while (_nextState == null) {
 			// steer away from target
-            _rigidBody.AddForce((Vector3)((transform.position - t.position).normalized * _fleeAccelaration * Time.deltaTime));
+            _rigidBody.AddForce((transform.position - t.position).normalized * _fleeAcceleration * Time.deltaTime);
             _rigidBody.velocity = Vector3.ClampMagnitude(_rigidBody.velocity, MAX_FLEE_SPEED);
 			yield return null;
 		}
