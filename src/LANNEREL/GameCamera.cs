@@ -100,7 +100,7 @@ namespace LANNEREL
             // The distance check uses the target with the offset and stops within 0.01 units.
             target += offset;
 
-            float limitSquared = 1 * 1 / 10000f;
+            float limitSquared = 0.01f * 0.01f;
             float distanceSquared = (target - transform.position).sqrMagnitude;
 
             while (distanceSquared > limitSquared)

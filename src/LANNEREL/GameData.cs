@@ -9,7 +9,7 @@ namespace LANNEREL
 {
     public class GameData : Singleton<GameData>
     {
-        [HeaderAttribute("Debug controls")]
+        [Header("Debug controls")]
         public bool unlockAllLevels;
         
         public int deaths;
