@@ -197,7 +197,7 @@ namespace LANNEREL
             LevelData levelData;
             if (saveFile.data.TryGetValue(id, out levelData))
             {
-                return (id == firstLevelName) ? true : levelData.checkpoint;
+                return id == firstLevelName || levelData.checkpoint;
             }
 
             return id == firstLevelName;

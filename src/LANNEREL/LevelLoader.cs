@@ -14,7 +14,7 @@ namespace LANNEREL
         /// <summary>
         /// False when no level is loaded.
         /// </summary>
-        public bool TutorialLoaded { get { return currentLevel != null ? currentLevel.gameObject.name == "TUTORIAL" : false; } }
+        public bool TutorialLoaded { get { return currentLevel != null && currentLevel.gameObject.name == "TUTORIAL"; } }
 
         private bool resetOnTransition;
 
